@@ -1,4 +1,3 @@
-using System;
 using FlyCapture2Managed;
 
 namespace UpdatorGUI3

@@ -192,7 +192,7 @@ namespace UpdatorGUI3.Tests
 
             m_driver.Window.Close();
             Assert.IsFalse(m_driver.Window.IsDisposed);
-            Assert.AreEqual(new string[] { "VALVOBEX Integrated Imaging Solutions Updator 3 Error: Can not close window while updator is writing firmware." },
+            Assert.AreEqual(new string[] { WindowDriver.ErrorCaption + "Can not close window while updator is writing firmware." },
                 m_driver.Dialogs.ToArray());
 
             m_driver.Call("PutControlsInUpdatingState", false);
@@ -225,7 +225,7 @@ namespace UpdatorGUI3.Tests
                     Path.Combine(folder, Path.GetFileName(typeof(JobTests).Assembly.Location)), typeof(MissingLibraryProbe).FullName);
                 string[] dialogs = probe.Start();
                 Assert.AreEqual(1, dialogs.Length);
-                StringAssert.StartsWith("VALVOBEX Integrated Imaging Solutions Updator 3 Error: Initialize Event Manager failed. Updator library file not found.", dialogs[0]);
+                StringAssert.StartsWith(WindowDriver.ErrorCaption + "Initialize Event Manager failed. Updator library file not found.", dialogs[0]);
             }
             finally
             {

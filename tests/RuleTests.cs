@@ -10,7 +10,6 @@ namespace UpdatorGUI3.Tests
     [TestFixture]
     public class RuleTests
     {
-        private const string ErrorCaption = "VALVOBEX Integrated Imaging Solutions Updator 3 Error: ";
         private WindowDriver m_driver;
 
         [SetUp]
@@ -58,7 +57,7 @@ namespace UpdatorGUI3.Tests
 
             m_driver.Grid.ClearSelection();
             Assert.IsNull(GenerateArguments("9120455", "1"));
-            Assert.AreEqual(ErrorCaption + "Error updating firmware." + Environment.NewLine + "Please select a camera.", m_driver.Dialogs[0]);
+            Assert.AreEqual(WindowDriver.ErrorCaption + "Error updating firmware." + Environment.NewLine + "Please select a camera.", m_driver.Dialogs[0]);
         }
 
         [Test]
@@ -105,7 +104,7 @@ namespace UpdatorGUI3.Tests
             m_driver.Update("/nonexistent/firmware.ez2", "17350101");
             m_driver.Pump(300);
 
-            Assert.AreEqual(ErrorCaption + "Kestrel KS-U3-23S6C (17350101) " + Environment.NewLine +
+            Assert.AreEqual(WindowDriver.ErrorCaption + "Kestrel KS-U3-23S6C (17350101) " + Environment.NewLine +
                 " Error updating firmware." + Environment.NewLine + "Please select a firmware file", m_driver.Dialogs[1]);
             Assert.AreEqual("", m_driver.Log);
             Assert.IsEmpty(m_driver.Operations);
@@ -144,7 +143,7 @@ namespace UpdatorGUI3.Tests
 
             m_driver.Get<TextBox>("m_firmwareUpdateFileValue").Text = "/nonexistent/firmware.ez2";
             m_driver.Call("OnEncryptFileButtonClick", null, EventArgs.Empty);
-            StringAssert.StartsWith(ErrorCaption + "The firmware file does not exist.", m_driver.Dialogs[0]);
+            StringAssert.StartsWith(WindowDriver.ErrorCaption + "The firmware file does not exist.", m_driver.Dialogs[0]);
         }
     }
 }

@@ -22,6 +22,8 @@ namespace UpdatorGUI3.Tests
             "CameraLink | 14110358 | GZL-CL-41C6 | Mono | 1.1.0.9 | Tue Sep 02 2014 | - | yes",
         };
 
+        public const string ErrorCaption = "VALVOBEX Integrated Imaging Solutions Updator 3 Error: ";
+
         public readonly string DevicesPath = Path.GetTempFileName();
         public readonly List<string> Dialogs = new List<string>();
         public readonly List<string> Operations = new List<string>();
