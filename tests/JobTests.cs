@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -181,6 +182,12 @@ namespace UpdatorGUI3.Tests
                 Console.SetOut(console);
             }
             Assert.AreEqual(link.Tag + Environment.NewLine, output.ToString());
+            foreach (Control control in new Control[] { link, m_driver.Get<Button>("m_quitButton") })
+            {
+                Rectangle bounds = m_driver.Window.RectangleToClient(control.RectangleToScreen(control.ClientRectangle));
+                Assert.Greater(bounds.Height, 0, control.Name);
+                Assert.IsTrue(m_driver.Window.ClientRectangle.Contains(bounds), control.Name + " at " + bounds);
+            }
         }
 
         [Test]
