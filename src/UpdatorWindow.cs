@@ -932,6 +932,7 @@ namespace UpdatorGUI3
             catch (FC2Exception ex)
             {
                 ShowErrorMessageDialog("Error rescanning bus.", ex);
+                EnableCamListControls();
             }
         }
 
@@ -943,17 +944,19 @@ namespace UpdatorGUI3
                 // get serial number
                 UInt32 camSerialNumber = System.Convert.ToUInt32(m_cameraListDataGrid.CurrentRow.Cells[4].Value.ToString());
                 // Column 4 holds the serial number. A non-numeric or empty cell throws, and the
-                // general catch below re-enables the controls without any message.
+                // general catch below reports it and re-enables the controls.
                 ManagedBusManager.ForceAllIPAddressesAutomatically(camSerialNumber);
 
             }
-            catch (FC2Exception)
+            catch (FC2Exception ex)
             {
+                ShowErrorMessageDialog("Error forcing IP address.", ex);
                 EnableCamListControls();
                 return;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ShowErrorMessageDialog("Error forcing IP address.", ex);
                 EnableCamListControls();
                 return;
             }
@@ -982,8 +985,8 @@ namespace UpdatorGUI3
             {
                 // While this flag is true, updateLD2HeadControl disables the Ladybug2 checkbox.
                 // The selection changes caused by clearing and adding rows would otherwise
-                // evaluate it against a half-built grid. Note that the early returns in this
-                // method leave the flag set.
+                // evaluate it against a half-built grid. Note that the early return for an empty
+                // bus leaves the flag set.
                 m_populatingCameras = true;
                 m_loadingWindow.SetProgressBar(40, "Populating Camera List...");
 
@@ -999,8 +1002,7 @@ namespace UpdatorGUI3
                 catch (FC2Exception ex)
                 {
                     ShowErrorMessageDialog("Error getting number of cameras.", ex);
-                    // On failure the method returns before m_populatingCameras is reset, so the
-                    // flag stays true.
+                    m_populatingCameras = false;
                     return;
                 }
 
@@ -1359,8 +1361,11 @@ namespace UpdatorGUI3
                 try
                 {
                     // The callback is unregistered so bus resets after closing do not reach a
-                    // disposed form.
-                    m_busMgr.UnregisterCallback(m_busResetHandle);
+                    // disposed form. Without a bus manager none was registered.
+                    if (m_busMgr != null)
+                    {
+                        m_busMgr.UnregisterCallback(m_busResetHandle);
+                    }
                 }
                 catch (FC2Exception ex)
                 {
@@ -1515,8 +1520,9 @@ namespace UpdatorGUI3
                 // one or more updated failed, send message
                 if (m_noError == false)
                 {
-                    // m_noError is set false by FinalizeUpdate on any nonzero return. It is reset
-                    // only when a new batch is confirmed.
+                    // m_noError is set false by FinalizeUpdate on any nonzero return, and for a
+                    // camera whose arguments cannot be built. It is reset only when a new batch is
+                    // confirmed.
                     MessageBox.Show(this, "One or more devices failed. Check log for details", "Error encounted during update",
                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 }
@@ -1537,28 +1543,33 @@ namespace UpdatorGUI3
         // Reselect cameras after updated
         private void ReselectCameras()
         {
-            this.m_cameraListDataGrid.ClearSelection();
-            try
+            if (InvokeRequired)
             {
-                for (int i = 0; i < m_selectedCameras.Count; i++)
+                Invoke(new ReselectCamerasCallback(ReselectCameras));
+            }
+            else
+            {
+                this.m_cameraListDataGrid.ClearSelection();
+                try
                 {
-                    string serial = m_selectedCameras[i];
-                    for (int j = 0; j < m_cameraListDataGrid.RowCount; j++)
+                    for (int i = 0; i < m_selectedCameras.Count; i++)
                     {
-                        // Matching uses Contains, so a stored serial that is a substring of a
-                        // longer serial can select the wrong row. Only the first matching row is
-                        // selected per serial.
-                        if (m_cameraListDataGrid.Rows[j].Cells[4].Value.ToString().Contains(serial))
+                        string serial = m_selectedCameras[i];
+                        for (int j = 0; j < m_cameraListDataGrid.RowCount; j++)
                         {
-                            m_cameraListDataGrid.Rows[j].Selected = true;
-                            break;
+                            // Only the first row whose serial matches is selected per serial.
+                            if (m_cameraListDataGrid.Rows[j].Cells[4].Value.ToString().Equals(serial))
+                            {
+                                m_cameraListDataGrid.Rows[j].Selected = true;
+                                break;
+                            }
                         }
                     }
                 }
-            }
-            catch
-            {
+                catch
+                {
 
+                }
             }
         }
 
@@ -1655,11 +1666,16 @@ namespace UpdatorGUI3
             // if the arguments can not be generated, abort
             if (!GenerateArguments(out argsCounter, out argv, dataset))
             {
-                // When arguments cannot be built, the semaphore is released so the next queued
-                // camera can still proceed. However, m_camerasToUpdate is not decremented on this
-                // path, so the finish event is not raised for the batch.
+                // When arguments cannot be built, the camera counts as failed and the semaphore
+                // is released so the next queued camera can still proceed. The last camera of the
+                // batch raises the finish event as below.
                 PutControlsInUpdatingState(false);
+                m_noError = false;
                 m_mySemaphore.Release();
+                if (--m_camerasToUpdate == 0)
+                {
+                    m_finishedUpdatingMultipleCameras.Invoke(this, new EventArgs());
+                }
                 return;
             }
 
@@ -1856,6 +1872,7 @@ namespace UpdatorGUI3
         private delegate void OnUpdateTextBox(FirmwareUpdateDataSet dataset);
         private delegate void PopulateCameraCallback();
         private delegate void PutControlsInUpdatingStateCallback(bool isInUpdatingState);
+        private delegate void ReselectCamerasCallback();
         private delegate void ShowUpdateResultCallback();
 
         // Data needed by an update thread for a single camera

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using FlyCapture2Managed;
 using NUnit.Framework;
@@ -129,6 +130,9 @@ namespace UpdatorGUI3.Tests
                 localSeen = Math.Max(localSeen, local.Value);
                 globalSeen = Math.Max(globalSeen, global.Value);
             };
+            Thread windowThread = Thread.CurrentThread;
+            bool selectedOffWindowThread = false;
+            m_driver.Grid.SelectionChanged += delegate { selectedOffWindowThread |= Thread.CurrentThread != windowThread; };
 
             m_driver.Update(m_driver.FirmwareFile(20000), "17350101", "16240077");
             m_driver.Pump(delegate { return rowsAdded > 0 && m_driver.SelectedSerials().Count == 2; }, "the cameras selected again");
@@ -141,6 +145,7 @@ namespace UpdatorGUI3.Tests
             Assert.AreEqual(100, localSeen);
             Assert.Greater(globalSeen, 50);
             Assert.AreEqual(new string[] { "16240077", "17350101" }, m_driver.SelectedSerials().ToArray());
+            Assert.IsFalse(selectedOffWindowThread);
             Assert.AreEqual(1, m_driver.Dialogs.Count);
             StringAssert.StartsWith("Update Firmware Notice: WARNING.", m_driver.Dialogs[0]);
         }

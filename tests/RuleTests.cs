@@ -85,7 +85,7 @@ namespace UpdatorGUI3.Tests
         }
 
         [Test]
-        public void ForceIPToAVanishedCameraOnlyReenablesTheList()
+        public void ForceIPToAVanishedCameraReenablesTheList()
         {
             m_driver.Select("16240112");
             m_driver.WriteDevices(WindowDriver.SampleDevices[0]);
