@@ -700,7 +700,7 @@ namespace UpdatorGUI3
             this.SizeGripStyle = System.Windows.Forms.SizeGripStyle.Hide;
             this.Text = "VALVOBEX Integrated Imaging Solution Firmware Updator 3";
             this.Load += new System.EventHandler(this.UpdatorWindowLoad);
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.CameraSelectionWindowClosing);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.UpdatorWindowClosing);
             this.m_windowLayoutPanel.ResumeLayout(false);
             this.m_windowLayoutPanel.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.m_cameraListDataGrid)).EndInit();
@@ -1347,7 +1347,7 @@ namespace UpdatorGUI3
 
         #endregion
 
-        private void CameraSelectionWindowClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
+        private void UpdatorWindowClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
         {
             // Prevent user from closing window before update has finished.
             if (!m_quitButton.Enabled)
