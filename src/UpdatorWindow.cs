@@ -1024,7 +1024,6 @@ namespace UpdatorGUI3
                 // Create a list to hold adjusted data
                 List<DataGridViewRow> rowList = new List<DataGridViewRow>();
 
-                String sn = String.Empty;
                 // Enumerate through all the cameras to get camera info
                 for (uint i = 0; i < numFlycaptureCameras; i++)
                 {
@@ -1081,8 +1080,7 @@ namespace UpdatorGUI3
                                 {
                                     cellArray[3].Value = "Black and White";
                                 }
-                                sn = camInfo.serialNumber.ToString();
-                                cellArray[4].Value = sn;
+                                cellArray[4].Value = camInfo.serialNumber.ToString();
                                 cellArray[5].Value = camInfo.firmwareVersion;
                                 cellArray[6].Value = camInfo.firmwareBuildTime;
 
@@ -1148,8 +1146,7 @@ namespace UpdatorGUI3
 
                         cellArray[2].Value = "GigE";
                         cellArray[3].Value = "N/A";
-                        sn = gigeCamInfo.serialNumber.ToString();
-                        cellArray[4].Value = sn;
+                        cellArray[4].Value = gigeCamInfo.serialNumber.ToString();
                         cellArray[5].Value = "N/A";
                         cellArray[6].Value = "ForceIP required before updating is possible";
 
