@@ -1633,11 +1633,11 @@ namespace UpdatorGUI3
                 m_logTextBox.AppendText(Environment.NewLine);
                 // The separator lines match the header length, including the trailing newline
                 // character.
-                string temp = String.Format("Updating {0} ({1})\n", dataset.PartNumberString, dataset.SerialNumberString);
-                m_logTextBox.AppendText(new string('=', temp.Length));
+                string header = String.Format("Updating {0} ({1})\n", dataset.PartNumberString, dataset.SerialNumberString);
+                m_logTextBox.AppendText(new string('=', header.Length));
                 m_logTextBox.AppendText(Environment.NewLine);
-                m_logTextBox.AppendText(temp);
-                m_logTextBox.AppendText(new string('=', temp.Length));
+                m_logTextBox.AppendText(header);
+                m_logTextBox.AppendText(new string('=', header.Length));
                 m_logTextBox.AppendText(Environment.NewLine);
             }
         }
